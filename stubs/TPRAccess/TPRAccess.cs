@@ -102,6 +102,8 @@ namespace TPRAccess {
     public class TPRServerConnection {
         private readonly string m_folder;
         private string m_user;
+        // Per symbol, how many lines of the push file its feeds have read.
+        private readonly Dictionary<int, int> m_linesPushed = new Dictionary<int, int>();
         public TPRPushFeedOnlineStatusTypes OnlineStatus { get; private set; }
         public int LoginResult { get; private set; }
         /// <summary>
@@ -137,7 +139,7 @@ namespace TPRAccess {
             return new TPRUserInfo { UserName = m_user };
         }
         public TPRPushFeed GetPushFeed() {
-            return new TPRPushFeed(m_folder);
+            return new TPRPushFeed(m_folder, m_linesPushed);
         }
         public TPRCandleList GetCandleChart(int SymbolNo, DateTime start) {
             return GetCandleChart(SymbolNo, 0, start);
@@ -258,16 +260,18 @@ namespace TPRAccess {
 
     /// <summary>
     /// While connected, reads the push file about once a second: each quote line of a subscribed
-    /// symbol is raised once, the lines already there at the next read, later ones as they appear;
-    /// each read of readable server data also raises a keep-alive.
+    /// symbol is raised once for its server connection, the lines already there at the next read,
+    /// later ones as they appear; each read of readable server data also raises a keep-alive.
     /// </summary>
     public class TPRPushFeed {
         private readonly string m_folder;
-        private readonly Dictionary<int, int> m_linesRead = new Dictionary<int, int>();
+        private readonly Dictionary<int, int> m_linesRead;
+        private readonly HashSet<int> m_symbols = new HashSet<int>();
         private Timer m_timer;
         public event EventHandler<TPRPushData> PushDataReceived;
-        internal TPRPushFeed(string folder) {
+        internal TPRPushFeed(string folder, Dictionary<int, int> linesRead) {
             m_folder = folder;
+            m_linesRead = linesRead;
         }
         public void ConnectFeed() {
             m_timer = new Timer(state => Read(), null, 1000, 1000);
@@ -278,19 +282,17 @@ namespace TPRAccess {
         }
         public void SubscribeSymbol(int SymbolNo) {
             lock (m_linesRead) {
-                if (!m_linesRead.ContainsKey(SymbolNo)) {
-                    m_linesRead[SymbolNo] = 0;
-                }
+                m_symbols.Add(SymbolNo);
             }
         }
         public void UnsubscribeSymbol(int SymbolNo) {
             lock (m_linesRead) {
-                m_linesRead.Remove(SymbolNo);
+                m_symbols.Remove(SymbolNo);
             }
         }
         public void UnsubscribeAllSymbols() {
             lock (m_linesRead) {
-                m_linesRead.Clear();
+                m_symbols.Clear();
             }
         }
         private void Read() {
@@ -306,8 +308,10 @@ namespace TPRAccess {
             }
             var pushed = new List<TPRPushData>();
             lock (m_linesRead) {
-                foreach (int SymbolNo in m_linesRead.Keys.ToList()) {
-                    for (int i = m_linesRead[SymbolNo]; i < lines.Length; i++) {
+                foreach (int SymbolNo in m_symbols) {
+                    int read;
+                    m_linesRead.TryGetValue(SymbolNo, out read);
+                    for (int i = read; i < lines.Length; i++) {
                         string[] r = lines[i].Split(';');
                         if (r.Length >= 5 && int.Parse(r[0]) == SymbolNo) {
                             pushed.Add(new TPRPushData { SymbolNo = SymbolNo, PriceType = int.Parse(r[1]), Tick = TPRServerConnection.Tick(r) });

@@ -44,7 +44,7 @@ namespace NinjaTraderJalbeRa.Tests {
         [Fact]
         public void DailyBarsDropCandlesWithoutCloseAndFillZeroPricesWithClose() {
             using (var host = Connected()) {
-                host.Write("candles.txt", "1;0;2026-12-09;10;12;9;11;100", "1;0;2026-12-10;0;0;-1;12;200", "1;0;2026-12-11;12;13;11;0;300", "1;1;2026-12-10 09:00;1;1;1;1;1");
+                host.Write("candles.txt", "1;0;2026-12-09;10;12;9;11;100", "1;0;2026-12-10;12;13;11;0;300", "1;0;2026-12-11;0;0;-1;12;200", "1;1;2026-12-10 09:00;1;1;1;1;1");
                 var bars = Request(host, BarsPeriodType.Day, MarketDataType.Last, "2026-12-01", "2026-12-12");
                 Assert.Equal(new[] { "10 12 9 11 100", "12 12 12 12 200" }, bars.Select(b => b.Open + " " + b.High + " " + b.Low + " " + b.Close + " " + b.Volume));
             }
