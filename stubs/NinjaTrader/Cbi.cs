@@ -77,14 +77,11 @@ namespace NinjaTrader.Cbi {
     public class Connection {
         public Connection(CustomConnectOptions options) {
             Options = options;
-            Status = ConnectionStatus.Disconnected;
         }
         public CustomConnectOptions Options { get; private set; }
-        public ConnectionStatus Status { get; private set; }
         public event Action<ConnectionStatus, ErrorCode, string> StatusChanged;
         public event Action<string> Logged;
         public void ChangeStatus(ConnectionStatus status, ErrorCode error, string message) {
-            Status = status;
             StatusChanged?.Invoke(status, error, message);
         }
         public void Log(string text) {
