@@ -72,13 +72,13 @@ namespace NinjaTrader.NinjaScript.Adapters {
             }
         }
         /// <summary>
-        /// Symbols are unsubscribed before the feed disconnects. The method assumes StartPushFeed
-        /// has already run, since both fields are used without a null check.
+        /// Symbols are unsubscribed before the feed disconnects. Both fields are null-guarded, so
+        /// this method can run before StartPushFeed.
         /// </summary>
         public void EndPushFeed() {
-            m_tprPushFeedLoader.UnsubscribeAllSymbols();
-            m_tprCancellationTokenSource.Cancel();
-            m_tprPushFeedLoader.DisconnectFeed();
+            m_tprPushFeedLoader?.UnsubscribeAllSymbols();
+            m_tprCancellationTokenSource?.Cancel();
+            m_tprPushFeedLoader?.DisconnectFeed();
         }
         /// <summary>
         /// BisAsk is not used; every subscription goes through the same call.

@@ -43,10 +43,7 @@ namespace NinjaTrader.NinjaScript.Adapters {
                 m_watchdog?.Dispose();
                 m_watchdog = null;
                 SetStatus(TPRConnectInfo.TPRConnectionStatus.Disconnecting, ErrorCode.NoError, "");
-                // Dispose ends the push feed without a null check, so it runs only once a feed was started.
-                if (m_jalbeRaApi.m_tprPushFeedLoader != null) {
-                    m_jalbeRaApi.Dispose();
-                }
+                m_jalbeRaApi.Dispose();
                 SetStatus(TPRConnectInfo.TPRConnectionStatus.Disconnected, ErrorCode.NoError, "");
             }
         }
