@@ -199,7 +199,7 @@ namespace NinjaTrader.NinjaScript.Adapters {
             int dwStep = 60;
             TPRAccess.TPRCandleList teilPeriode = new TPRAccess.TPRCandleList();
             TPRAccess.TPRQuoteTickList recordsAsk = null;
-            long current5SecThing = 0L;
+            long currentStepSecond = 0L;
             int j;
             RequestTicksAsk(SymbolNo, startDate, endDate, out recordsAsk);
             if (recordsAsk != null) {
@@ -212,7 +212,7 @@ namespace NinjaTrader.NinjaScript.Adapters {
                 TPRAccess.TPRQuoteTick anf = recordsAsk.ElementAt(0);
                 // Each bar starts at the tick's second of day rounded down to a whole 60-second
                 // step, for example 09:31:47 gives 34307, rounded to 34260, which is 09:31:00.
-                current5SecThing = HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) / dwStep * dwStep;
+                currentStepSecond = HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) / dwStep * dwStep;
                 teilPeriode2.Close = anf.Quote;
                 teilPeriode2.Open = anf.Quote;
                 teilPeriode2.High = anf.Quote;
@@ -221,32 +221,32 @@ namespace NinjaTrader.NinjaScript.Adapters {
                 teilPeriode2.Time = anf.Time;
                 // The computed start only replaces the raw tick time while it falls within one day
                 // of seconds; otherwise the bar keeps the tick's own timestamp.
-                if (current5SecThing >= 0 && current5SecThing <= 86400) {
-                    teilPeriode2.Time = new DateTime(anf.Time.Year, anf.Time.Month, anf.Time.Day, (int)current5SecThing / 3600 % 24, ((int)current5SecThing % 3600) / 60, (int)current5SecThing % 60);
+                if (currentStepSecond >= 0 && currentStepSecond <= 86400) {
+                    teilPeriode2.Time = new DateTime(anf.Time.Year, anf.Time.Month, anf.Time.Day, (int)currentStepSecond / 3600 % 24, ((int)currentStepSecond % 3600) / 60, (int)currentStepSecond % 60);
                 }
-                // From here on, current5SecThing holds the exclusive end of the open bar, so a
+                // From here on, currentStepSecond holds the exclusive end of the open bar, so a
                 // tick at or past it starts a new bar.
-                current5SecThing += dwStep;
+                currentStepSecond += dwStep;
                 for (j = 1; j < recordsAsk.Count(); j++) {
                     anf = recordsAsk.ElementAt(j);
                     // A change of calendar date also closes the bar, because the second-of-day
                     // comparison alone would merge a late tick with an early tick on the next day.
-                    if (HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) >= current5SecThing || anf.Time.Date != teilPeriode2.Time.Date) {
+                    if (HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) >= currentStepSecond || anf.Time.Date != teilPeriode2.Time.Date) {
                         // The finished bar is stored before a new one is seeded from this tick, so
                         // the tick opens the next bar and is never counted twice.
                         teilPeriode.Add(teilPeriode2);
                         teilPeriode2 = new TPRAccess.TPRCandle();
-                        current5SecThing = HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) / dwStep * dwStep;
+                        currentStepSecond = HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) / dwStep * dwStep;
                         teilPeriode2.Close = anf.Quote;
                         teilPeriode2.Open = anf.Quote;
                         teilPeriode2.High = anf.Quote;
                         teilPeriode2.Low = anf.Quote;
                         teilPeriode2.Volume = anf.Volume;
                         teilPeriode2.Time = anf.Time;
-                        if (current5SecThing >= 0 && current5SecThing <= 86400) {
-                            teilPeriode2.Time = new DateTime(anf.Time.Year, anf.Time.Month, anf.Time.Day, (int)current5SecThing / 3600 % 24, ((int)current5SecThing % 3600) / 60, (int)current5SecThing % 60);
+                        if (currentStepSecond >= 0 && currentStepSecond <= 86400) {
+                            teilPeriode2.Time = new DateTime(anf.Time.Year, anf.Time.Month, anf.Time.Day, (int)currentStepSecond / 3600 % 24, ((int)currentStepSecond % 3600) / 60, (int)currentStepSecond % 60);
                         }
-                        current5SecThing += dwStep;
+                        currentStepSecond += dwStep;
                         continue;
                     }
                     // Ticks inside the open bar only widen High and Low, move Close and add to
@@ -274,7 +274,7 @@ namespace NinjaTrader.NinjaScript.Adapters {
             TPRAccess.TPRCandleList teilPeriode = new TPRAccess.TPRCandleList();
             TPRAccess.TPRQuoteTickList recordsBid = null;
             RequestTicksBid(SymbolNo, startDate, endDate, out recordsBid);
-            long current5SecThing = 0L;
+            long currentStepSecond = 0L;
             int j;
             if (recordsBid != null) {
                 if (recordsBid.Count <= 0) {
@@ -282,35 +282,35 @@ namespace NinjaTrader.NinjaScript.Adapters {
                 }
                 var teilPeriode2 = new TPRAccess.TPRCandle();
                 TPRAccess.TPRQuoteTick anf = recordsBid.ElementAt(0);
-                current5SecThing = HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) / dwStep * dwStep;
+                currentStepSecond = HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) / dwStep * dwStep;
                 teilPeriode2.Close = anf.Quote;
                 teilPeriode2.Open = anf.Quote;
                 teilPeriode2.High = anf.Quote;
                 teilPeriode2.Low = anf.Quote;
                 teilPeriode2.Volume = anf.Volume;
                 teilPeriode2.Time = anf.Time;
-                if (current5SecThing >= 0 && current5SecThing <= 86400) {
-                    teilPeriode2.Time = new DateTime(anf.Time.Year, anf.Time.Month, anf.Time.Day, (int)current5SecThing / 3600 % 24, ((int)current5SecThing % 3600) / 60, (int)current5SecThing % 60);
+                if (currentStepSecond >= 0 && currentStepSecond <= 86400) {
+                    teilPeriode2.Time = new DateTime(anf.Time.Year, anf.Time.Month, anf.Time.Day, (int)currentStepSecond / 3600 % 24, ((int)currentStepSecond % 3600) / 60, (int)currentStepSecond % 60);
                 }
-                current5SecThing += dwStep;
+                currentStepSecond += dwStep;
                 for (j = 1; j < recordsBid.Count(); j++) {
                     anf = recordsBid.ElementAt(j);
                     // The bucketing rules match the ask version: a bar closes on reaching its end
                     // second or when the date changes.
-                    if (HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) >= current5SecThing || anf.Time.Date != teilPeriode2.Time.Date) {
+                    if (HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) >= currentStepSecond || anf.Time.Date != teilPeriode2.Time.Date) {
                         teilPeriode.Add(teilPeriode2);
                         teilPeriode2 = new TPRAccess.TPRCandle();
-                        current5SecThing = HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) / dwStep * dwStep;
+                        currentStepSecond = HourMinuteSecond(anf.Time.Hour, anf.Time.Minute, anf.Time.Second) / dwStep * dwStep;
                         teilPeriode2.Close = anf.Quote;
                         teilPeriode2.Open = anf.Quote;
                         teilPeriode2.High = anf.Quote;
                         teilPeriode2.Low = anf.Quote;
                         teilPeriode2.Volume = anf.Volume;
                         teilPeriode2.Time = anf.Time;
-                        if (current5SecThing >= 0 && current5SecThing <= 86400) {
-                            teilPeriode2.Time = new DateTime(anf.Time.Year, anf.Time.Month, anf.Time.Day, (int)current5SecThing / 3600 % 24, ((int)current5SecThing % 3600) / 60, (int)current5SecThing % 60);
+                        if (currentStepSecond >= 0 && currentStepSecond <= 86400) {
+                            teilPeriode2.Time = new DateTime(anf.Time.Year, anf.Time.Month, anf.Time.Day, (int)currentStepSecond / 3600 % 24, ((int)currentStepSecond % 3600) / 60, (int)currentStepSecond % 60);
                         }
-                        current5SecThing += dwStep;
+                        currentStepSecond += dwStep;
                         continue;
                     }
                     if (teilPeriode2.High < anf.Quote) {
