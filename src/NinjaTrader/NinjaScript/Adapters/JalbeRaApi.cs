@@ -363,8 +363,8 @@ namespace NinjaTrader.NinjaScript.Adapters {
             // only hold within a single call.
             long newsNrForNT = 1L;
             List<TPRAccess.TPRNews> newsHLList = m_tprRequest.GetHeadlines(firstDateOfRequest);
-            foreach (TPRAccess.TPRNews tprNews2 in newsHLList) {
-                tprNews2.Id4NT = newsNrForNT;
+            foreach (TPRAccess.TPRNews tprNews in newsHLList) {
+                tprNews.Id4NT = newsNrForNT;
                 newsNrForNT++;
             }
             return newsHLList;
@@ -486,18 +486,18 @@ namespace NinjaTrader.NinjaScript.Adapters {
                     if (10 == wInstrumentType) {
                         wNinjaTraderBoerse = 12;
                     }
-                    var symbXX = m_tprRequest.Search(TPRAccess.TPRSearchTypes.SearchInSymbolNameKomASingleSpace, instrument.FullName, wInstrumentType, wNinjaTraderBoerse);
-                    if (symbXX.Count > 0) {
-                        var result2 = symbXX[0];
-                        if (result2.Name == instrument.FullName) {
-                            return result2;
+                    var nameSuchErgebnis = m_tprRequest.Search(TPRAccess.TPRSearchTypes.SearchInSymbolNameKomASingleSpace, instrument.FullName, wInstrumentType, wNinjaTraderBoerse);
+                    if (nameSuchErgebnis.Count > 0) {
+                        var result = nameSuchErgebnis[0];
+                        if (result.Name == instrument.FullName) {
+                            return result;
                         }
                     }
                     // The double-space name search is tried only for exchange codes 16, 17 and 18.
                     if (wNinjaTraderBoerse == 18 || wNinjaTraderBoerse == 17 || wNinjaTraderBoerse == 16) {
-                        symbXX = m_tprRequest.Search(TPRAccess.TPRSearchTypes.SearchInSymbolNameKomADoubleSpace, instrument.FullName, wInstrumentType, wNinjaTraderBoerse);
-                        if (symbXX.Count > 0) {
-                            var result = symbXX[0];
+                        nameSuchErgebnis = m_tprRequest.Search(TPRAccess.TPRSearchTypes.SearchInSymbolNameKomADoubleSpace, instrument.FullName, wInstrumentType, wNinjaTraderBoerse);
+                        if (nameSuchErgebnis.Count > 0) {
+                            var result = nameSuchErgebnis[0];
                             if (result.Name == instrument.FullName) {
                                 return result;
                             }
