@@ -141,30 +141,22 @@ namespace NinjaTrader.NinjaScript.Adapters {
             return true;
         }
         internal bool RequestTicksAsk(int SymbolNo, DateTime startDatum, DateTime endDatum, out TPRAccess.TPRQuoteTickList tprTradeQuoteDataAsk) {
-            TPRAccess.TPRQuoteTickList tradeQuoteDataLast = null;
-            TPRAccess.TPRQuoteTickList tradeQuoteDataBid = null;
             // The service returns last, ask and bid lists together, and only the ask list is
             // handed back to the caller.
-            m_tprRequest.GetIntradayChart(SymbolNo, startDatum, endDatum, out tradeQuoteDataLast, out tprTradeQuoteDataAsk, out tradeQuoteDataBid);
+            m_tprRequest.GetIntradayChart(SymbolNo, startDatum, endDatum, out _, out tprTradeQuoteDataAsk, out _);
             return true;
         }
         internal bool RequestTicksBid(int SymbolNo, DateTime startDatum, DateTime endDatum, out TPRAccess.TPRQuoteTickList tprTradeQuoteDataBid) {
-            TPRAccess.TPRQuoteTickList tradeQuoteDataLast = null;
-            TPRAccess.TPRQuoteTickList tradeQuoteDataAsk = null;
             // Only the bid list from the combined request goes back to the caller.
-            m_tprRequest.GetIntradayChart(SymbolNo, startDatum, endDatum, out tradeQuoteDataLast, out tradeQuoteDataAsk, out tprTradeQuoteDataBid);
+            m_tprRequest.GetIntradayChart(SymbolNo, startDatum, endDatum, out _, out _, out tprTradeQuoteDataBid);
             return true;
         }
         internal bool RequestTicksAsk(int SymbolNo, DateTime startDatum, out TPRAccess.TPRQuoteTickList tprTradeQuoteDataAsk) {
-            TPRAccess.TPRQuoteTickList tradeQuoteDataLast = null;
-            TPRAccess.TPRQuoteTickList tradeQuoteDataBid = null;
-            m_tprRequest.GetIntradayChart(SymbolNo, startDatum, out tradeQuoteDataLast, out tprTradeQuoteDataAsk, out tradeQuoteDataBid);
+            m_tprRequest.GetIntradayChart(SymbolNo, startDatum, out _, out tprTradeQuoteDataAsk, out _);
             return true;
         }
         internal bool RequestTicksBid(int SymbolNo, DateTime startDatum, out TPRAccess.TPRQuoteTickList tprTradeQuoteDataBid) {
-            TPRAccess.TPRQuoteTickList tradeQuoteDataLast = null;
-            TPRAccess.TPRQuoteTickList tradeQuoteDataAsk = null;
-            m_tprRequest.GetIntradayChart(SymbolNo, startDatum, out tradeQuoteDataLast, out tradeQuoteDataAsk, out tprTradeQuoteDataBid);
+            m_tprRequest.GetIntradayChart(SymbolNo, startDatum, out _, out _, out tprTradeQuoteDataBid);
             return true;
         }
         internal bool RequestTicks(int SymbolNo, DateTime startDatum, out TPRAccess.TPRQuoteTickList tprTradeQuoteDataLast, out TPRAccess.TPRQuoteTickList tprTradeQuoteDataAsk, out TPRAccess.TPRQuoteTickList tprTradeQuoteDataBid) {
@@ -189,7 +181,7 @@ namespace NinjaTrader.NinjaScript.Adapters {
         /// Converts a clock time into seconds since midnight, so 01:02:03 gives 3723.
         /// </summary>
         private long HourMinuteSecond(int wHour, int wMinute, int wSecond) {
-            return (long)wHour * (long)3600 + (long)wMinute * (long)60 + wSecond;
+            return wHour * 3600 + wMinute * 60 + wSecond;
         }
         /// <summary>
         /// Builds one-minute candles from ask ticks only, with steps fixed at 60 seconds whatever
@@ -337,14 +329,14 @@ namespace NinjaTrader.NinjaScript.Adapters {
             try {
                 // A failed subscription is reported as false, and the exception does not
                 // propagate.
-                AddTPRStream(Convert.ToInt32(SymbolNo), BisAsk);
+                AddTPRStream(SymbolNo, BisAsk);
                 return true;
             } catch (Exception) {
             }
             return false;
         }
         internal bool SubscribeMarketDepth(int SymbolNo) {
-            AddTPRStream(Convert.ToInt32(SymbolNo), true);
+            AddTPRStream(SymbolNo, true);
             return true;
         }
         /// <summary>
