@@ -65,7 +65,7 @@ internal static class Constants
     /// </summary>
     public const long NewsIdDGAPAdoc = 1L;
     public const long NewsIdDowJonesTecDax = 2L;
-    public const long NewsId_internal_special_value_ = 3L;
+    public const long NewsIdVWD = 3L;
     public const long NewsIdDowJonesTrade = 4L;
     public const long NewsIdDowJonesGerman = 5L;
     public const long NewsIdDowJonesGermanCompact = 6L;
