@@ -375,49 +375,49 @@ namespace NinjaTrader.NinjaScript.Adapters {
             NinjaTrader.Data.NewsProvider ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Dow_Jones;
             foreach (long LPNewProviderID in NewsSubscriptions) {
                 switch (LPNewProviderID) {
-                    case 2L:
+                    case Constants.NewsIdDowJonesTecDax:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 4L:
+                    case Constants.NewsIdDowJonesTrade:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 5L:
+                    case Constants.NewsIdDowJonesGerman:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 6L:
+                    case Constants.NewsIdDowJonesGermanCompact:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 11L:
+                    case Constants.NewsIdDJDax30:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 12L:
+                    case Constants.NewsIdDJEurex:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 13L:
+                    case Constants.NewsIdDJFondsNews:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 14L:
+                    case Constants.NewsIdDJCommodities:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 17L:
+                    case Constants.NewsIdDJAnleihen:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 18L:
+                    case Constants.NewsIdDowJonesGlobal:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 19L:
+                    case Constants.NewsIdDJAustria:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 20L:
+                    case Constants.NewsIdDJEasternEurope:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 24L:
+                    case Constants.NewsIdDJFlashes:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 28L:
+                    case Constants.NewsIdDJSport:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
-                    case 30L:
+                    case Constants.NewsIdDJFXTrade:
                         ninjaTraderNewsProvider = NinjaTrader.Data.NewsProvider.Tradejournal;
                         break;
                     default:
@@ -460,7 +460,7 @@ namespace NinjaTrader.NinjaScript.Adapters {
                 if (suchErgebnis2.Count > 0) {
                     return suchErgebnis2[0];
                 }
-                if (GetLPWPArt(instrument.MasterInstrument.InstrumentType) == 3) {
+                if (GetLPWPArt(instrument.MasterInstrument.InstrumentType) == Constants.WPArtFutures) {
                     // Futures month names are swapped for numeric prefixes, so MAR becomes 03-.
                     ntSearchString = ntSearchString.Replace("MAR", "03-");
                     ntSearchString = ntSearchString.Replace("JUN", "06-");
@@ -475,8 +475,8 @@ namespace NinjaTrader.NinjaScript.Adapters {
                     wNinjaTraderBoerse = GetLPBoerse(instrument.Exchange);
                     wInstrumentType = GetLPWPArt(instrument.MasterInstrument.InstrumentType);
                     // Index instruments always search on exchange code 12.
-                    if (10 == wInstrumentType) {
-                        wNinjaTraderBoerse = 12;
+                    if (Constants.WPArtDevisen == wInstrumentType) {
+                        wNinjaTraderBoerse = Constants.BoerseDukascopy;
                     }
                     var nameSuchErgebnis = m_tprRequest.Search(TPRAccess.TPRSearchTypes.SearchInSymbolNameKomASingleSpace, instrument.FullName, wInstrumentType, wNinjaTraderBoerse);
                     if (nameSuchErgebnis.Count > 0) {
@@ -486,7 +486,7 @@ namespace NinjaTrader.NinjaScript.Adapters {
                         }
                     }
                     // The double-space name search is tried only for exchange codes 16, 17 and 18.
-                    if (wNinjaTraderBoerse == 18 || wNinjaTraderBoerse == 17 || wNinjaTraderBoerse == 16) {
+                    if (wNinjaTraderBoerse == Constants.BoerseNasdaq || wNinjaTraderBoerse == Constants.BoerseNyse || wNinjaTraderBoerse == Constants.BoerseNyseMKT) {
                         nameSuchErgebnis = m_tprRequest.Search(TPRAccess.TPRSearchTypes.SearchInSymbolNameKomADoubleSpace, instrument.FullName, wInstrumentType, wNinjaTraderBoerse);
                         if (nameSuchErgebnis.Count > 0) {
                             var result = nameSuchErgebnis[0];
@@ -508,62 +508,62 @@ namespace NinjaTrader.NinjaScript.Adapters {
             ushort mappedBoerse = 0;
             switch (boerse) {
                 case NinjaTrader.Cbi.Exchange.CBOT:
-                    mappedBoerse = 0;
+                    mappedBoerse = Constants.BoerseAlle;
                     break;
                 case NinjaTrader.Cbi.Exchange.CBOE:
-                    mappedBoerse = 10;
+                    mappedBoerse = Constants.BoerseEurex;
                     break;
                 case NinjaTrader.Cbi.Exchange.CME:
-                    mappedBoerse = 16;
+                    mappedBoerse = Constants.BoerseNyseMKT;
                     break;
                 case NinjaTrader.Cbi.Exchange.Eurex:
-                    mappedBoerse = 24;
+                    mappedBoerse = Constants.BoerseCME;
                     break;
                 case NinjaTrader.Cbi.Exchange.ICER:
-                    mappedBoerse = 38;
+                    mappedBoerse = Constants.BoerseNymex;
                     break;
                 case NinjaTrader.Cbi.Exchange.ICEU:
-                    mappedBoerse = 17;
+                    mappedBoerse = Constants.BoerseNyse;
                     break;
                 case NinjaTrader.Cbi.Exchange.KRX:
-                    mappedBoerse = 124;
+                    mappedBoerse = Constants.BoerseOTCBB;
                     break;
                 case NinjaTrader.Cbi.Exchange.SGX:
-                    mappedBoerse = 9;
+                    mappedBoerse = Constants.BoerseXetra;
                     break;
                 case NinjaTrader.Cbi.Exchange.NYBOT:
-                    mappedBoerse = 18;
+                    mappedBoerse = Constants.BoerseNasdaq;
                     break;
                 case NinjaTrader.Cbi.Exchange.TOCOM:
-                    mappedBoerse = 46;
+                    mappedBoerse = Constants.BoerseCE_ICE_US;
                     break;
                 case NinjaTrader.Cbi.Exchange.Tradition:
-                    mappedBoerse = 91;
+                    mappedBoerse = Constants.BoerseSaoPaulo;
                     break;
                 case NinjaTrader.Cbi.Exchange.Globex:
-                    mappedBoerse = 69;
+                    mappedBoerse = Constants.BoerseLondon;
                     break;
                 case NinjaTrader.Cbi.Exchange.TOCOM_Nrml:
-                    mappedBoerse = 46;
+                    mappedBoerse = Constants.BoerseCE_ICE_US;
                     break;
                 case NinjaTrader.Cbi.Exchange.IdealFX:
                 case NinjaTrader.Cbi.Exchange.Treasury_Direct:
-                    mappedBoerse = 37;
+                    mappedBoerse = Constants.BoerseSwissExchange;
                     break;
                 case NinjaTrader.Cbi.Exchange.NYMEX:
-                    mappedBoerse = 65;
+                    mappedBoerse = Constants.BoerseTokio;
                     break;
                 case NinjaTrader.Cbi.Exchange.SIMEX:
-                    mappedBoerse = 78;
+                    mappedBoerse = Constants.BoerseCanadianVentureExchange;
                     break;
                 case NinjaTrader.Cbi.Exchange.HKFE:
-                    mappedBoerse = 68;
+                    mappedBoerse = Constants.BoerseToronto;
                     break;
                 case (NinjaTrader.Cbi.Exchange)74:
-                    mappedBoerse = 110;
+                    mappedBoerse = Constants.BoerseEuronextFutures;
                     break;
                 default:
-                    mappedBoerse = 0;
+                    mappedBoerse = Constants.BoerseAlle;
                     break;
             }
             return mappedBoerse;
@@ -576,31 +576,31 @@ namespace NinjaTrader.NinjaScript.Adapters {
             ushort mappedWPart = 0;
             switch (NTWPart) {
                 case NinjaTrader.Cbi.InstrumentType.Future:
-                    mappedWPart = 3;
+                    mappedWPart = Constants.WPArtFutures;
                     break;
                 case NinjaTrader.Cbi.InstrumentType.CustomSeries:
-                    mappedWPart = 1;
+                    mappedWPart = Constants.WPArtAktien;
                     break;
                 case NinjaTrader.Cbi.InstrumentType.Stock:
-                    mappedWPart = 6;
+                    mappedWPart = Constants.WPArtIndizes;
                     break;
                 case NinjaTrader.Cbi.InstrumentType.Bond:
-                    mappedWPart = 2;
+                    mappedWPart = Constants.WPArtOptionen;
                     break;
                 case NinjaTrader.Cbi.InstrumentType.Index:
-                    mappedWPart = 10;
+                    mappedWPart = Constants.WPArtDevisen;
                     break;
                 case NinjaTrader.Cbi.InstrumentType.FuturesSpread:
-                    mappedWPart = 0;
+                    mappedWPart = Constants.WPArtUnknown;
                     break;
                 case NinjaTrader.Cbi.InstrumentType.Currency:
-                    mappedWPart = 0;
+                    mappedWPart = Constants.WPArtUnknown;
                     break;
                 case NinjaTrader.Cbi.InstrumentType.Custom:
-                    mappedWPart = 0;
+                    mappedWPart = Constants.WPArtUnknown;
                     break;
                 default:
-                    mappedWPart = 0;
+                    mappedWPart = Constants.WPArtUnknown;
                     break;
             }
             return mappedWPart;
